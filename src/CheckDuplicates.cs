@@ -60,6 +60,8 @@ namespace DorleLia
             }
             catch (SqlException e)
             {
+                dataReader?.Close();
+                connection.Close();
                 // The error is shown to the user and then execution falls through to return false.
                 // Callers get the same result as for "not found".
                 MessageBox.Show("Error: " + e.Message, "Error occured", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -97,6 +99,8 @@ namespace DorleLia
             }
             catch (SqlException e)
             {
+                dataReader?.Close();
+                connection.Close();
                 MessageBox.Show("Error: " + e.Message, "Error occured", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
@@ -137,6 +141,8 @@ namespace DorleLia
             }
             catch (SqlException e)
             {
+                dataReader?.Close();
+                connection.Close();
                 MessageBox.Show("Error: " + e.Message, "Error occured", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
@@ -177,6 +183,8 @@ namespace DorleLia
             }
             catch (SqlException e)
             {
+                dataReader?.Close();
+                connection.Close();
                 MessageBox.Show("Error: " + e.Message, "Error occured", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
