@@ -29,7 +29,7 @@ namespace DorleLia
         {
             try
             {
-                int vehicleCount = 0;
+                int modelCount = 0;
 
                 sql = "SELECT COUNT(*) FROM tblModel WHERE Name = @model_name";
                 command = new SqlCommand(sql, connection);
@@ -45,14 +45,14 @@ namespace DorleLia
                 // result of Read is not checked.
                 dataReader.Read();
 
-                vehicleCount = int.Parse(dataReader[0].ToString());
+                modelCount = int.Parse(dataReader[0].ToString());
 
                 dataReader.Close();
                 connection.Close();
 
                 // Any count above zero counts as a duplicate. For example, a count of 3 returns
                 // true.
-                if (vehicleCount != 0)
+                if (modelCount != 0)
                 {
                     return true;
                 }
@@ -74,7 +74,7 @@ namespace DorleLia
         {
             try
             {
-                int vehicleCount = 0;
+                int manufacturerCount = 0;
 
                 sql = "SELECT COUNT(*) FROM tblManufacturer WHERE Name = @manufacturer_name";
                 command = new SqlCommand(sql, connection);
@@ -86,12 +86,12 @@ namespace DorleLia
                 dataReader = command.ExecuteReader();
                 dataReader.Read();
 
-                vehicleCount = int.Parse(dataReader[0].ToString());
+                manufacturerCount = int.Parse(dataReader[0].ToString());
 
                 dataReader.Close();
                 connection.Close();
 
-                if (vehicleCount != 0)
+                if (manufacturerCount != 0)
                 {
                     return true;
                 }
@@ -157,7 +157,7 @@ namespace DorleLia
         {
             try
             {
-                int vehicleCount = 0;
+                int clientCount = 0;
 
                 sql = "SELECT COUNT(*) FROM tblClient WHERE Last_Name = @last_name  AND First_Name = @first_name";
                 command = new SqlCommand(sql, connection);
@@ -170,12 +170,12 @@ namespace DorleLia
                 dataReader = command.ExecuteReader();
                 dataReader.Read();
 
-                vehicleCount = int.Parse(dataReader[0].ToString());
+                clientCount = int.Parse(dataReader[0].ToString());
 
                 dataReader.Close();
                 connection.Close();
 
-                if (vehicleCount != 0)
+                if (clientCount != 0)
                 {
                     return true;
                 }
