@@ -162,7 +162,7 @@ namespace DorleLia
                 sql = "SELECT COUNT(*) FROM tblClient WHERE Last_Name = @last_name  AND First_Name = @first_name";
                 command = new SqlCommand(sql, connection);
                 command.Parameters.AddWithValue("@last_name", clientSurname);
-                command.Parameters.AddWithValue("@first_Name", clientName);
+                command.Parameters.AddWithValue("@first_name", clientName);
                 if (connection.State == ConnectionState.Closed)
                 {
                     connection.Open();
