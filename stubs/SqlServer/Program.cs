@@ -3,7 +3,6 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 var db = new SqliteConnection("Data Source=:memory:");
@@ -90,11 +89,10 @@ void Execute(BinaryReader request, BinaryWriter answer)
     {
         try
         {
-            var sql = Regex.Replace((string)values[0].Value, @"@\w+", m => m.Value.ToLowerInvariant());
-            var command = new SqliteCommand(sql, db);
+            var command = new SqliteCommand((string)values[0].Value, db);
             foreach (var (name, value) in values.Skip(2))
             {
-                command.Parameters.AddWithValue(name.ToLowerInvariant(), value ?? DBNull.Value);
+                command.Parameters.AddWithValue(name, value ?? DBNull.Value);
             }
             using var reader = command.ExecuteReader();
             long count = reader.RecordsAffected;
